@@ -65,7 +65,7 @@ namespace PakingVideoWindowsService
              WxPayConfig.Get_WxConfigInfo();
              WxAliLib.AliPay.Config.Get_AliConfigInfo();
 
-            // The terminal activation runs on a pool task with every exception swallowed, so a
+            // The terminal activation runs on a pool task with every exception logged, so a
             // failed activation never stops the rest of startup.
             if (ConfigInfo.UseYinShangPay)
             {
@@ -78,7 +78,10 @@ namespace PakingVideoWindowsService
                      {
                          WxAliLib.YinShangPay.PayScan.PayScanClass.Activeterminal(); //激活终端
                      }
-                     catch { }
+                     catch (Exception ex)
+                     {
+                         LogFile.WriteErrorLogMessage("激活银商终端,异常" + ex.ToString());
+                     }
                  });
              }
 
@@ -181,8 +184,8 @@ namespace PakingVideoWindowsService
             UpLoadHttpDataService.TimingUpLoadHttpData();
 
             #region 定时转移数据到备份库
-            // The timer ticks every second, but DataTransfer only does work on the tick that lands
-            // exactly on 02:00:00.
+            // The timer ticks every second, but DataTransfer only does work on the first tick of a
+            // day that lands in the minute 02:00.
             if (ConfigInfo.DataTransfer)
             {
                 System.Timers.Timer timerTransfer = new System.Timers.Timer(1000);
@@ -294,15 +297,18 @@ namespace PakingVideoWindowsService
         
 
         #region 定时转移数据到备份库
+        private DateTime lastTransferDay;
         /// <summary>
-        /// All three time parts must match, so the transfer starts only on the 02:00:00 second.
+        /// The transfer starts on the first tick within 02:00 each day; lastTransferDay keeps it to
+        /// once a day, as a tick may skip the second 02:00:00.
         /// Each transfer gets its own thread unless its DataTransferIsRun flag is already set,
         /// which prevents a second copy from starting.
         /// </summary>
         private void DataTransfer(object sender, ElapsedEventArgs e)
         {
-            if (DateTime.Now.TimeOfDay.Hours == 2 && DateTime.Now.TimeOfDay.Minutes == 0 && DateTime.Now.TimeOfDay.Seconds == 0)
+            if (DateTime.Now.TimeOfDay.Hours == 2 && DateTime.Now.TimeOfDay.Minutes == 0 && lastTransferDay != DateTime.Today)
             {
+                lastTransferDay = DateTime.Today;
                 LogFile.WriteLogMessage("定时转移历史数据开始");
                 if (!HistoryDataTransfer.ChargerecordinfoTransfer.DataTransferIsRun)
                 {

@@ -87,10 +87,10 @@ namespace PakingVideoWindowsService
             DataTable dtreportNew = new DataTable();
             dtreportNew.Columns.Add("A");
             dtreportNew.Columns.Add("B");
-            DataRow drNew = dtreport.NewRow();
+            DataRow drNew = dtreportNew.NewRow();
             drNew["A"] = 1;
             drNew["B"] = 1;
-            dtreport.Rows.Add(drNew);
+            dtreportNew.Rows.Add(drNew);
 
             byte[] buff1 = new byte[10];
             string testStr = buff1[0].ToString();
