@@ -39,7 +39,7 @@ namespace PakingVideoWindowsService
             Mn.CloseApp();
         }
 
-        List<int> lsit = new List<int>();
+        List<int> lockTestList = new List<int>();
 
         private void btnInUpLoad_Click(object sender, EventArgs e)
         {
@@ -114,19 +114,19 @@ namespace PakingVideoWindowsService
         {
             // The lock is held for 60 seconds, so delete() on the same list waits up to a minute
             // before it can remove 3.
-            lock (lsit)
+            lock (lockTestList)
             {
-                lsit.Remove(1);
-                lsit.Remove(2);
+                lockTestList.Remove(1);
+                lockTestList.Remove(2);
                 Thread.Sleep(1000 * 60);
             }
         }
 
         void delete()
         {
-            lock (lsit)
+            lock (lockTestList)
             {
-                lsit.Remove(3);
+                lockTestList.Remove(3);
             }
         }
         private  void button3_Click(object sender, EventArgs e)
@@ -173,7 +173,7 @@ namespace PakingVideoWindowsService
 
             QueryRet queryRet = payOnLineClientInstance.QueryPush(payRet.TradeNo);
 
-            string warn = new ACS_Parking.BLL.pb_dictype().Get_DicTypeName(DictTab.通道警报类型, 8.ToString());
+            string warn = new ACS_Parking.BLL.pb_dictype().Get_DicTypeName(DictTab.通道警报类型, "8");
             ACS_Parking.Commons.PublicClass.Save_SystemAlarm(SetAlarmSource.智能引擎, "204", 8, warn);
 
 
@@ -187,7 +187,6 @@ namespace PakingVideoWindowsService
 
 
             #region 条码解析
-            int iStationErrorStatus = int.Parse("-1");
             string no = ParseBarCodeClass.Get_BarCodeStationNo("071BB66279FCAC49");
             string day = "";
             int Passengers = 0;
@@ -197,9 +196,9 @@ namespace PakingVideoWindowsService
 
             // The list is filled before the two threads below start, so both of them operate on
             // these values.
-            lsit.Add(1);
-            lsit.Add(2);
-            lsit.Add(3);
+            lockTestList.Add(1);
+            lockTestList.Add(2);
+            lockTestList.Add(3);
             #endregion
 
             string testStrLeaver = "{\"acountNo\":\"20170531145600\",\"amount\":\"1000\",\"currentTime\":\"20170531145600\",\"datasrc\":\"优财支付\",\"inputTime\":\"20170531081841\",\"mediaNo\":\"渝ACU435\",\"parkCount\":\"23839\",\"parkNo\":\"5000005001050018\",\"payAcountNo\":\"20170531145605159357\",\"payTime\":\"20170531145607\",\"payType\":\"04\",\"rsv1\":null,\"rsv2\":null,\"transCode\":\"07100004\"}";
@@ -214,6 +213,6 @@ namespace PakingVideoWindowsService
             new Thread(delete) { IsBackground = true }.Start();
         }
 
-        private static object lokcer = new object();
+        private static object locker = new object();
     }
 }
