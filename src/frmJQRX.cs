@@ -1,7 +1,6 @@
 using Reformer.Parking.Machine;
 using System;
 using MachineLib;
-using MachineLib.Machine;
 using Util;
 using MachineLib.JQRXModel;
 using ACS_Parking.Commons.Interface;
@@ -32,11 +31,11 @@ namespace PakingVideoWindowsService
         /// </summary>
         private void btnreceive_cash_Click(object sender, EventArgs e)
         {
-            // The kiosk is looked up under the key "1". The casts below throw InvalidCastException
+            // The kiosk is looked up under the key "1". The cast below throws InvalidCastException
             // unless it is a JQRXMachineEntity.
-            IMachine jQRXMachine = MainStarter.mainJQRX.GetRFMachine("1");
-            JQRXMachineEx.JQRXMachineEntity jqrxMacheine = (JQRXMachineEx.JQRXMachineEntity)jQRXMachine;
-            ((JQRXMachine)jqrxMacheine).Process_equipment_receive_cash(Util.JSONConvert.Newtonsoft_JsonDeserialize<In_equipment_receive_cash>(txtInput.Text));
+            IMachine machine = MainStarter.mainJQRX.GetRFMachine("1");
+            JQRXMachineEx.JQRXMachineEntity jqrxMachine = (JQRXMachineEx.JQRXMachineEntity)machine;
+            jqrxMachine.Process_equipment_receive_cash(Util.JSONConvert.Newtonsoft_JsonDeserialize<In_equipment_receive_cash>(txtInput.Text));
         }
 
         protected override void Dispose(bool disposing)

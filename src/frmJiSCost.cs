@@ -43,15 +43,13 @@ namespace PakingVideoWindowsService
             this.cmb_ChargeType.Properties.Items.Clear();
             // This placeholder sits at index 0, and button3_Click treats index 0 as "no rule
             // chosen", so real rules start at index 1.
-            string strText = "----请选择----";
-            this.cmb_ChargeType.Properties.Items.Add(strText);
+            this.cmb_ChargeType.Properties.Items.Add("----请选择----");
 
             var list = bll_rule.GetModelList("UserType='1'");
             // When no rule list comes back, only the placeholder is added and no item is selected.
             if (list != null)
             {
-                var arr = list.ToArray();
-                this.cmb_ChargeType.Properties.Items.AddRange(arr);
+                this.cmb_ChargeType.Properties.Items.AddRange(list.ToArray());
                 this.cmb_ChargeType.SelectedIndex = 0;
             }
         }
