@@ -70,9 +70,8 @@ namespace PakingVideoWindowsService
                 newIdentify_CameraE.Camera_Init();
 
                 // Only cameras with CameraType=1 are loaded.
-                string strWhere_Camerabychannel = " CameraType=1";
                 ACS_Parking.BLL.view_camerabychannel viewmodel_camerabychannel = new ACS_Parking.BLL.view_camerabychannel();
-                List<ACS_Parking.Model.view_camerabychannel> CameraByChannelList = viewmodel_camerabychannel.GetModelList(strWhere_Camerabychannel);
+                List<ACS_Parking.Model.view_camerabychannel> CameraByChannelList = viewmodel_camerabychannel.GetModelList(" CameraType=1");
                 ProcessCamera.Load_UpSelectCamera(CameraByChannelList);
                 // 直接在服务中启动，需放到服务中初始化
                 MainStarter.Init(ProcessCamera, iDataShare, ModelInfo.JQRXMachineKeepAliveTimeInterval);
@@ -107,12 +106,11 @@ namespace PakingVideoWindowsService
             try
             {
                 //处理无车牌
-                string CurrentcarCode = outUserinfo.NewCarCode;
                 // Plate not recognised: data is sent with the gate status open, charge type no
                 // payment, and all numeric fields zero. Entry time and exit time are both the
                 // current time.
                 CarChargeData carChargeData = new CarChargeData("", null, outUserinfo.CurrentTime, 0, outUserinfo.TriggerCamerabychannel.ChannelID, outUserinfo.TriggerCamerabychannel.ChannelName,
-                    CurrentcarCode, outUserinfo.CurrentTime, 0, 0, 0, 0, 0, 0, GateStatusType.开闸, CarChargeType.不需缴费, outUserinfo.Result.imagePath,0,0);
+                    outUserinfo.NewCarCode, outUserinfo.CurrentTime, 0, 0, 0, 0, 0, 0, GateStatusType.开闸, CarChargeType.不需缴费, outUserinfo.Result.imagePath,0,0);
                 carChargeData.featuresCode = outUserinfo.Result.FeaturesCode;
                 ProcessCamera.SendCarChargeData(carChargeData);
 
@@ -157,9 +155,8 @@ namespace PakingVideoWindowsService
             try
             {
                 //在场内无记录
-                string CurrentcarCode = outUserinfo.NewCarCode;
                 CarChargeData carChargeData = new CarChargeData("", null, outUserinfo.CurrentTime, 0, outUserinfo.TriggerCamerabychannel.ChannelID, outUserinfo.TriggerCamerabychannel.ChannelName,
-               CurrentcarCode, outUserinfo.CurrentTime, 0, 0, 0, 0, 0, 0, GateStatusType.开闸, CarChargeType.不需缴费, outUserinfo.Result.imagePath, 0, 0);
+               outUserinfo.NewCarCode, outUserinfo.CurrentTime, 0, 0, 0, 0, 0, 0, GateStatusType.开闸, CarChargeType.不需缴费, outUserinfo.Result.imagePath, 0, 0);
                 carChargeData.featuresCode = outUserinfo.Result.FeaturesCode;
                 ProcessCamera.SendCarChargeData(carChargeData);
                 LogFile.WriteLogMessage("车牌号："+outUserinfo.NewCarCode+",不在场内");
@@ -188,9 +185,8 @@ namespace PakingVideoWindowsService
             try
             {
                 //在场内无记录
-                string CurrentcarCode = outUserinfo.NewCarCode;
                 CarChargeData carChargeData = new CarChargeData("", null, outUserinfo.CurrentTime, 0, outUserinfo.TriggerCamerabychannel.ChannelID, outUserinfo.TriggerCamerabychannel.ChannelName,
-               CurrentcarCode, outUserinfo.CurrentTime, 0, 0, 0, 0, 0, 0, GateStatusType.开闸, CarChargeType.不需缴费, outUserinfo.Result.imagePath, 0, 0);
+               outUserinfo.NewCarCode, outUserinfo.CurrentTime, 0, 0, 0, 0, 0, 0, GateStatusType.开闸, CarChargeType.不需缴费, outUserinfo.Result.imagePath, 0, 0);
                 carChargeData.featuresCode = outUserinfo.Result.FeaturesCode;
                 ProcessCamera.SendCarChargeData(carChargeData);
                 LogFile.WriteLogMessage("车牌号：" + outUserinfo.NewCarCode + ",不在场内");
