@@ -255,14 +255,14 @@ namespace PakingVideoWindowsService
         {
             bool bIsExist = false;
             pb_pstation ob_pb_pstation = new pb_pstation();
-            List<ACS_Parking.Model.pb_pstation> c = ob_pb_pstation.GetModelList("");
-            if (c != null && c.Count > 0) bIsExist = true;
+            List<ACS_Parking.Model.pb_pstation> pstationList = ob_pb_pstation.GetModelList("");
+            if (pstationList != null && pstationList.Count > 0) bIsExist = true;
 
             ACS_Parking.Model.pb_pstation ob_pb_pstationmodel = new ACS_Parking.Model.pb_pstation();
             if (bIsExist)  //已存在station
             {
              
-                ob_pb_pstationmodel = c[0];
+                ob_pb_pstationmodel = pstationList[0];
                 ob_pb_pstationmodel.StationRun = iState;
                 ob_pb_pstationmodel.IpAddress = Host.GetHostIP();
                 ob_pb_pstationmodel.StationName = Dns.GetHostName();
@@ -271,7 +271,7 @@ namespace PakingVideoWindowsService
             else
             {
                 ob_pb_pstationmodel.IpAddress = Host.GetHostIP();
-                ob_pb_pstationmodel.StationName = Dns.GetHostName(); ;
+                ob_pb_pstationmodel.StationName = Dns.GetHostName();
                 ob_pb_pstationmodel.StationNo = "001";
                 ob_pb_pstationmodel.StationRun = iState;
                 ob_pb_pstation.Add(ob_pb_pstationmodel);
@@ -428,7 +428,7 @@ namespace PakingVideoWindowsService
             // An empty date forces a recalculation on the first pass.
             string updateChargerecordinfoTotalDate = String.Empty;
 
-            while (0 < 1)
+            while (true)
             {
                 try
                 {
