@@ -45,12 +45,12 @@ namespace PakingVideoWindowsService
             Receive_ClientMessage.ProcessOperateGateData = ProcessCamera.OperateGate;
 
             //相机识别
-            Process_Camera.AlterNoInRecordEvent += Process_Camera_AlterNoInRecordEvent;
+            Process_Camera.AlertNoInRecordEvent += Process_Camera_AlertNoInRecordEvent;
             // These events are static, so each new instance adds another set of handlers. Creating
             // this class twice would send every notification twice.
             Process_Camera.ShowInRecordListEvent += Process_Camera_ShowInRecordListEvent;
             Process_Camera.ShowMoneyByTicketEvent += Process_Camera_ShowMoneyByTicketEvent;
-            Process_Camera.NullCarCodeAlerEvent += Process_Camera_NullCarCodeAlerEvent;
+            Process_Camera.NullCarCodeAlertEvent += Process_Camera_NullCarCodeAlertEvent;
             Process_Camera.CarInEvent += Process_CarInEvent;
             Process_Camera.CarChargeEvent += Process_CarChargeEvent;
         }
@@ -101,7 +101,7 @@ namespace PakingVideoWindowsService
         /// <summary>
         /// 处理无车牌
         /// </summary>
-        void Process_Camera_NullCarCodeAlerEvent(OutUserinfo outUserinfo)
+        void Process_Camera_NullCarCodeAlertEvent(OutUserinfo outUserinfo)
         {
             try
             {
@@ -120,7 +120,7 @@ namespace PakingVideoWindowsService
                 if (model != null && ModelInfo.GService)
                 {
                     ticketBoxLed.Set_LedInfo('E', model.StationNo, " 未识别 ", "请刷条码");
-                    ticketBoxLed.Paly_Voice('E', model.StationNo, 0,  "QSXPCC" );
+                    ticketBoxLed.Play_Voice('E', model.StationNo, 0,  "QSXPCC" );
                 }
                 LogFile.WriteLogMessage("无车牌，请刷收费小票出场");
 
@@ -141,14 +141,14 @@ namespace PakingVideoWindowsService
             if (model != null && ModelInfo.GService)
             {
                 ticketBoxLed.Set_LedInfo('E', model.StationNo, "到中央收", "费处缴费");
-                ticketBoxLed.Paly_Voice('E', model.StationNo, 0,  "WJFZYJF"  );                                               
+                ticketBoxLed.Play_Voice('E', model.StationNo, 0,  "WJFZYJF"  );                                               
             }      
         }
 
 
         /// <summary>
         /// Sends the same open-gate, no-payment data and prompt as
-        /// Process_Camera_AlterNoInRecordEvent.
+        /// Process_Camera_AlertNoInRecordEvent.
         /// </summary>
         void Process_Camera_ShowInRecordListEvent(OutUserinfo outUserinfo, List<ACS_Parking.Model.tc_usercrdtm_in> modelList)
         {   
@@ -166,7 +166,7 @@ namespace PakingVideoWindowsService
                 if (model != null && ModelInfo.GService)
                 {
                     ticketBoxLed.Set_LedInfo('E', model.StationNo, "如已缴费", "请刷条码");
-                    ticketBoxLed.Paly_Voice('E', model.StationNo, 0,  "YJFXPCC");
+                    ticketBoxLed.Play_Voice('E', model.StationNo, 0,  "YJFXPCC");
                 }
                 #endregion
             }
@@ -180,7 +180,7 @@ namespace PakingVideoWindowsService
         /// <summary>
         /// 读取场内记录失败
         /// </summary>
-        void Process_Camera_AlterNoInRecordEvent(OutUserinfo outUserinfo)
+        void Process_Camera_AlertNoInRecordEvent(OutUserinfo outUserinfo)
         {
             try
             {
@@ -196,7 +196,7 @@ namespace PakingVideoWindowsService
                 if (model != null && ModelInfo.GService)
                 {
                     ticketBoxLed.Set_LedInfo('E', model.StationNo, "如已缴费", "请刷条码");
-                    ticketBoxLed.Paly_Voice('E', model.StationNo, 0,  "YJFXPCC");
+                    ticketBoxLed.Play_Voice('E', model.StationNo, 0,  "YJFXPCC");
                 }
                 #endregion
             }

@@ -89,7 +89,7 @@ namespace PakingVideoWindowsService
             LogFile.WriteLogMessage("初始化P终端服务状态成功");
             #region 延迟服务
             clearPictureAndLogsClass.Start();
-            TableDataCache.LoadTableCacle();
+            TableDataCache.LoadTableCache();
             JiSCost.Init();      //计时收费初始化
             #endregion
             // Marks the station row as running. CloseApp writes 0 to the same row.
@@ -112,7 +112,7 @@ namespace PakingVideoWindowsService
 
             //打开udp端口监听线程
             Receive_UdpClientMessage ums = new Receive_UdpClientMessage();
-            System.Threading.Thread UMsThr = new System.Threading.Thread(ums.ListenRequest_Upd);
+            System.Threading.Thread UMsThr = new System.Threading.Thread(ums.ListenRequest_Udp);
             UMsThr.IsBackground = true;
             UMsThr.Start();
 

@@ -37,7 +37,7 @@ namespace PakingVideoWindowsService
             ACS_Parking.DBUtility.DbHelperMySQL.connectionString = ConfigurationManager.AppSettings["ConnectionString"];
 
             ConfigInfo.Get_ConfigInfo(false);//数据库获取配置信息
-            TableDataCache.LoadTableCacle();
+            TableDataCache.LoadTableCache();
             JiSCost.Init();
 
             this.cmb_ChargeType.Properties.Items.Clear();

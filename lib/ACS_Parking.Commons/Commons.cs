@@ -139,7 +139,7 @@ namespace ACS_Parking.Commons
     {
         public static List<Model.pb_station> AllStationInfoList = new List<Model.pb_station>();
 
-        public static void LoadTableCacle()
+        public static void LoadTableCache()
         {
             AllStationInfoList = new pb_station().GetModelList("");
         }

@@ -112,7 +112,7 @@ namespace ACS_SocketLib
     /// <summary>The client lines as UDP datagrams on UdpPort.</summary>
     public class Receive_UdpClientMessage
     {
-        public void ListenRequest_Upd()
+        public void ListenRequest_Udp()
         {
             try
             {
@@ -290,7 +290,7 @@ namespace ACS_SocketManage
             return ACS_SocketLib.comm_util.SendToStation(stationNo, new { cmd = "Led", Type = type, Line1 = line1, Line2 = line2 });
         }
 
-        public bool Paly_Voice(char type, string stationNo, int volume, string code)
+        public bool Play_Voice(char type, string stationNo, int volume, string code)
         {
             return ACS_SocketLib.comm_util.SendToStation(stationNo, new { cmd = "Voice", Type = type, Volume = volume, Code = code });
         }

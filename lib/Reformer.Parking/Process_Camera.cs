@@ -18,8 +18,8 @@ namespace Reformer.Parking.Process_Trigger
     {
         public static event Action<TriggerCarCodeInData> CarInEvent;
         public static event Action<CarChargeData> CarChargeEvent;
-        public static event Action<OutUserinfo> NullCarCodeAlerEvent;
-        public static event Action<OutUserinfo> AlterNoInRecordEvent;
+        public static event Action<OutUserinfo> NullCarCodeAlertEvent;
+        public static event Action<OutUserinfo> AlertNoInRecordEvent;
         public static event Action<OutUserinfo, List<InRecord>> ShowInRecordListEvent;
         public static event Action<OutUserinfo, SendLedDate> ShowMoneyByTicketEvent;
 
@@ -51,7 +51,7 @@ namespace Reformer.Parking.Process_Trigger
             OutUserinfo outUserinfo = new OutUserinfo { NewCarCode = carCode, CurrentTime = now, TriggerCamerabychannel = camera };
             if (string.IsNullOrEmpty(carCode))
             {
-                NullCarCodeAlerEvent?.Invoke(outUserinfo);
+                NullCarCodeAlertEvent?.Invoke(outUserinfo);
                 return;
             }
             InRecord record = inRecords.GetModelList("CarCode=@p0", carCode).FirstOrDefault();
@@ -61,7 +61,7 @@ namespace Reformer.Parking.Process_Trigger
                 if (similar.Count > 0)
                     ShowInRecordListEvent?.Invoke(outUserinfo, similar);
                 else
-                    AlterNoInRecordEvent?.Invoke(outUserinfo);
+                    AlertNoInRecordEvent?.Invoke(outUserinfo);
                 return;
             }
             decimal fee = JiSCost.Money(record.InTime, now, JiSCost.Rules[0], 0);
